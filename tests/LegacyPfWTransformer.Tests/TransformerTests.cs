@@ -1,5 +1,5 @@
 using System;
-using System.Linq;
+using System.IO;
 using ForeignMigratorCore;
 using Xunit;
 
@@ -7,7 +7,17 @@ namespace LegacyPfWTransformer.Tests
 {
 	public class TransformerTests
 	{
+		const string c_header = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
+		static readonly string s_repositoryDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
 		IDumpTransformer transformer = new Transformer();
+		DumpDescription desc = new DumpDescription();
+
+		public TransformerTests()
+		{
+			MigratorConfig.PMMInstallDir = Path.Combine(s_repositoryDir, "src/CreateMigrationDump");
+			desc.m_MigrationParameters = "";
+			desc.m_SourcePlatformID = "LegacyPfWTransformer";
+		}
 
 		[Fact]
 		public void TakesFormatDumpsOf860ToPlesk95()
@@ -16,6 +26,33 @@ namespace LegacyPfWTransformer.Tests
 			Assert.Contains(format, transformer.GetSupportedFormats());
 			Assert.Contains(new Version("8.6.0"), transformer.GetSupportedVersion(format));
 			Assert.Contains(new Version("9.5"), transformer.GetSupportedPleskVersions());
+		}
+
+		[Fact]
+		public void GetAccountsInfoListsEveryClientWithItsDomains()
+		{
+			desc.m_NativeQuickInfo = "<quick-info><client login=\"jdoe\"><domain name=\"a.com\"/><domain name=\"b.com\"/></client><client login=\"ann\"/></quick-info>";
+			Assert.Equal(c_header + "<accounts><client name=\"jdoe\"><domain name=\"a.com\" /><domain name=\"b.com\" /></client><client name=\"ann\" /></accounts>",
+				transformer.GetAccountsInfo(desc));
+		}
+
+		[Fact]
+		public void AccountsInfoToNativeFormatGivesBackQuickInfo()
+		{
+			desc.m_AccountsInfo = "<accounts><client name=\"jdoe\"><domain name=\"a.com\"/></client></accounts>";
+			Assert.Equal(c_header + "<quick-info><client login=\"jdoe\"><domain name=\"a.com\" /></client></quick-info>",
+				transformer.AccountsInfoToNativeFormat(desc));
+		}
+
+		[Fact]
+		public void AccountsTransformsFailOnMissingInputUnknownPlatformAndBrokenXml()
+		{
+			Assert.Throws<ArgumentNullException>(() => transformer.GetAccountsInfo(null));
+			Assert.Throws<ArgumentNullException>(() => transformer.AccountsInfoToNativeFormat(desc));
+			desc.m_AccountsInfo = "<accounts";
+			Assert.Throws<MigratorException>(() => transformer.AccountsInfoToNativeFormat(desc));
+			desc.m_SourcePlatformID = "UnknownPlatform";
+			Assert.Throws<FileNotFoundException>(() => transformer.AccountsInfoToNativeFormat(desc));
 		}
 	}
 }
