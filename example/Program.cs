@@ -32,8 +32,13 @@ namespace LegacyPfWTransformer.Example
 						desc.m_AccountsInfo = File.ReadAllText(args[1]);
 						Console.WriteLine(transformer.AccountsInfoToNativeFormat(desc));
 						return 0;
+					case "transform":
+						desc.m_LocalNativeDumpDirectory = args[1];
+						desc.m_LocalTransformedDumpDirectory = args[2];
+						transformer.TransformDump(desc);
+						return 0;
 					default:
-						Console.Error.WriteLine("Usage: info | accounts FILE | native FILE");
+						Console.Error.WriteLine("Usage: info | accounts FILE | native FILE | transform NATIVE_DIR TRANSFORMED_DIR");
 						return 2;
 				}
 			}

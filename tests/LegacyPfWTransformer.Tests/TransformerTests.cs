@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using ForeignMigratorCore;
 using Xunit;
 
@@ -15,6 +16,7 @@ namespace LegacyPfWTransformer.Tests
 		public TransformerTests()
 		{
 			MigratorConfig.PMMInstallDir = Path.Combine(s_repositoryDir, "src/CreateMigrationDump");
+			MigratorConfig.PleskBinDir = Path.Combine(s_repositoryDir, "stubs");
 			desc.m_MigrationParameters = "";
 			desc.m_SourcePlatformID = "LegacyPfWTransformer";
 		}
@@ -53,6 +55,30 @@ namespace LegacyPfWTransformer.Tests
 			Assert.Throws<MigratorException>(() => transformer.AccountsInfoToNativeFormat(desc));
 			desc.m_SourcePlatformID = "UnknownPlatform";
 			Assert.Throws<FileNotFoundException>(() => transformer.AccountsInfoToNativeFormat(desc));
+		}
+
+		[Fact]
+		public void TransformDumpUnpacksTheNativeDump()
+		{
+			desc.m_LocalNativeDumpDirectory = Directory.CreateTempSubdirectory().FullName;
+			desc.m_LocalTransformedDumpDirectory = Path.Combine(desc.m_LocalNativeDumpDirectory, "transformed");
+			string content = Path.Combine(desc.m_LocalNativeDumpDirectory, "content");
+			Directory.CreateDirectory(content);
+			File.WriteAllText(Path.Combine(content, "dump.xml"), "<dump/>");
+			File.WriteAllText(Path.Combine(content, "files.txt"), "files");
+			ZipFile.CreateFromDirectory(content, Path.Combine(desc.m_LocalNativeDumpDirectory, "psaDump.zip"));
+
+			transformer.TransformDump(desc);
+
+			Assert.Equal("<dump/>", File.ReadAllText(Path.Combine(desc.m_LocalTransformedDumpDirectory, "dump.xml")));
+			Assert.Equal("files", File.ReadAllText(Path.Combine(desc.m_LocalTransformedDumpDirectory, "files.txt")));
+		}
+
+		[Fact]
+		public void TransformDumpFailsWithoutNativeDump()
+		{
+			desc.m_LocalNativeDumpDirectory = s_repositoryDir;
+			Assert.Throws<ApplicationException>(() => transformer.TransformDump(desc));
 		}
 	}
 }
