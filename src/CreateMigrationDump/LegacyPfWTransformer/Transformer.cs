@@ -148,8 +148,7 @@ namespace LegacyPfWTransformer
                                 xslt.Transform(xr, xw);
                                 xw.Flush();
 
-								string result = Encoding.UTF8.GetString(ms.ToArray());
-                                return result;
+								return Encoding.UTF8.GetString(ms.ToArray());
                             }
                         }
                     }
